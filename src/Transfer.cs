@@ -302,30 +302,15 @@ class Transfer:Panel
 	/// </summary>
 	public void GenerateTexture()
 	{
-		//Textur zeichnen
-		Graphics g = this.CreateGraphics();
-		IntPtr hdc = g.GetHdc();
-		// A metafile the size of the texture (4096 x 1) is recorded in pixel units. It needs a
-		// reference HDC from the panel, and the HDC is released before the panel's Graphics is
-		// disposed.
-		Metafile mtf = new Metafile(hdc, this.textureRect, MetafileFrameUnit.Pixel);
-		
-		g.ReleaseHdc(hdc);
-		g.Dispose();
-		g = Graphics.FromImage(mtf);
-		
+		//Textur direkt in eine Bitmap der Texturgröße (4096 x 1) zeichnen, deren Pixel Direct3D bekommt
+		Bitmap textureBitmap = new Bitmap(this.textureRect.Width, this.textureRect.Height);
+		Graphics g = Graphics.FromImage(textureBitmap);
 		this.DrawGradients(g);
-
 		g.Dispose();
 
-		//Metafile zu Bitmap konvertieren falls nicht dann wird eine unbrauchbare Texturbitmap generiert
-		Image image = mtf.GetThumbnailImage(mtf.Width, mtf.Height, () => true, IntPtr.Zero);
-		// The metafile is rasterised into a bitmap so that Direct3D gets pixel data. device must
-		// already be set through the Device property.
-		Bitmap metaBitmap = new Bitmap(image);
-		
+		// device must already be set through the Device property.
 		// Any earlier transferTexture is overwritten here without being disposed.
-		this.transferTexture = new Texture(this.device, metaBitmap, Usage.None, Pool.Managed);
+		this.transferTexture = new Texture(this.device, textureBitmap, Usage.None, Pool.Managed);
 		
 	}
 
