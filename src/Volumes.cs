@@ -1323,7 +1323,9 @@ namespace Volumerenderer
 
 		private void buttonExit_Click(object sender, EventArgs e)
 		{
-			Application.Exit();
+			// Closing the main window raises FormClosed, which ends the render thread; under Mono,
+			// Application.Exit closes the forms without raising it.
+			Close();
 		}
 
 		// renderoptions
@@ -1656,8 +1658,9 @@ namespace Volumerenderer
 		private void Volumes_SizeChanged(object sender, EventArgs e)
 		{
 			// Drag resizes only re-render at ResizeEnd. Maximize and restore do not raise
-			// ResizeBegin, so they re-render here.
-			if (!resizing)
+			// ResizeBegin, so they re-render here. Under a font other than the designer's the form is
+			// already scaled in InitializeComponent, before the renderer exists.
+			if (!resizing && renderer != null)
 				renderer.PreRender(true);
 		}
 		#endregion
