@@ -1189,7 +1189,7 @@ namespace Volumerenderer
 					aspectRatio = (float)volumedata.SizeX / volumedata.SizeZ;
 					break;
 				case Z:
-					trackBarSlices.Maximum = volumedata.SizeX * 10;
+					trackBarSlices.Maximum = volumedata.SizeZ * 10;
 					aspectRatio = (float)volumedata.SizeX / volumedata.SizeY;
 					break;
 			}
