@@ -1245,13 +1245,16 @@ namespace Volumerenderer
 			}
 
 			// After a cancel, the GUI goes back to whatever state it had before the load,
-			// depending on whether a volume was already open.
+			// depending on whether a volume was already open and on the view mode.
 			if (e.Cancelled)
 			{
 				statusBar.Text = "Please open a volume.";
-				ActivateSliceGui(fileOpen);
+				if (fileOpen)
+				{
+					ActivateSliceGui(fileOpen);
+					Activate3DGui(renderer.Render3D);
+				}
 				SetStandardGui(true);
-				Activate3DGui(fileOpen);
 				return;
 			}
 
