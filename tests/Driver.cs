@@ -37,6 +37,8 @@ static class Driver
 	public static Volumes Start()
 	{
 		SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+		// The real pointer stays off the window, so that only the test's mouse events reach it.
+		Cursor.Position = new Point(Screen.PrimaryScreen.Bounds.Right - 1, Screen.PrimaryScreen.Bounds.Bottom - 1);
 		Volumes form = new Volumes();
 		form.Show();
 		Application.DoEvents();
