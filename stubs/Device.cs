@@ -104,13 +104,10 @@ namespace Microsoft.DirectX.Direct3D
 	/// </summary>
 	public class Device
 	{
-		private readonly Surface backBuffer = new Surface();
-		private Surface renderTarget;
+		// At first the back buffer.
+		private Surface renderTarget = new Surface();
 
-		public Device(int adapter, DeviceType deviceType, Control renderWindow, CreateFlags behaviorFlags, params PresentParameters[] presentationParameters)
-		{
-			renderTarget = backBuffer;
-		}
+		public Device(int adapter, DeviceType deviceType, Control renderWindow, CreateFlags behaviorFlags, params PresentParameters[] presentationParameters) { }
 
 		public event EventHandler DeviceReset;
 

@@ -17,10 +17,7 @@ namespace Microsoft.DirectX.Direct3D
 		private readonly Surface surface = new Surface();
 		private readonly int[] pixels;
 
-		public Texture(Device device, int width, int height, int numLevels, Usage usage, Format format, Pool pool)
-		{
-			pixels = new int[width * height];
-		}
+		public Texture(Device device, int width, int height, int numLevels, Usage usage, Format format, Pool pool) { }
 
 		public Texture(Device device, Bitmap image, Usage usage, Pool pool)
 		{
