@@ -472,6 +472,8 @@ class Transfer:Panel
 
 		//Graphics-Objekt: Repräsentant aller Zeichenvorgänge
 		Graphics z = myBuffer.Graphics;
+		//Puffer mit der Hintergrundfarbe füllen, unter Mono ist er sonst durchsichtig
+		z.Clear(this.BackColor);
 
 		this.DrawBackground(z);
 

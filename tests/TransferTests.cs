@@ -172,4 +172,25 @@ public class TransferTests : WindowTests
 		Assert.Equal(8u, Field<uint>(Transfer, "modalDensity"));
 		Assert.InRange(Texel(150).A, 255 * 150 / Transfer.Width - 3, 255 * 150 / Transfer.Width + 3);
 	}
+
+	[Fact]
+	public void ThePanelPaintsOverAWindowThatCoveredIt()
+	{
+		Rectangle panel = Transfer.RectangleToScreen(Transfer.ClientRectangle);
+		Form cover = new Form { FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual, BackColor = Color.White, Bounds = panel };
+		cover.Show();
+		Application.DoEvents();
+		cover.Close();
+		Transfer.Refresh();
+		Application.DoEvents();
+
+		// Near the gradient's transparent end, below the histogram and off the grid lines.
+		using (Bitmap pixel = new Bitmap(1, 1))
+		{
+			using (Graphics g = Graphics.FromImage(pixel))
+				g.CopyFromScreen(panel.X + 5, panel.Y + 115, 0, 0, new Size(1, 1));
+			Color seen = pixel.GetPixel(0, 0);
+			Assert.True(seen.R < 60 && seen.G < 60 && seen.B < 60, "got " + seen);
+		}
+	}
 }
