@@ -105,15 +105,13 @@ namespace Microsoft.DirectX.Direct3D
 	}
 
 	/// <summary>
-	/// A mesh; Box keeps the sizes of the box centred on the origin.
+	/// A mesh; Box makes the box, which the stand-in does not draw.
 	/// </summary>
 	public class Mesh
 	{
-		private float width, height, depth;
-
 		public static Mesh Box(Device device, float width, float height, float depth)
 		{
-			return new Mesh { width = width, height = height, depth = depth };
+			return new Mesh();
 		}
 
 		public void DrawSubset(int attributeId) { }
