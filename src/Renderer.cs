@@ -20,7 +20,9 @@ namespace Volumerenderer
         
         private Thread autoRenderThread;
 
-        private bool isRendering;
+        // 1 while a thread renders; taken and given back with Interlocked, so that the UI and
+        // the background thread never render at once.
+        private int isRendering;
         private PresentParameters presentParams = new PresentParameters();
 
         private bool isFinalRendered = true;
@@ -339,9 +341,13 @@ namespace Volumerenderer
         private void Render(Texture renderTarget, bool recreatePositionMaps)
         {
             //only start new rendering-step, if old one is finished (no multithreads, please)
-            if (volumeTexture != null && !isRendering)
+            if (volumeTexture != null && Interlocked.CompareExchange(ref isRendering, 1, 0) == 0)
             {
-                isRendering = true;
+                // Only a pass into the full-size target counts as final; previews keep the
+                // background loop refining. Marked before the view is read, so that a change made
+                // meanwhile by PreRender clears the mark again and gets refined too.
+                if (render3D && renderTarget == renderTextureRaycast)
+                    isFinalRendered = true;
 
                 SetupMatrices();
 
@@ -449,14 +455,9 @@ namespace Volumerenderer
 
                     device.EndScene();
                     device.Present();
-
-                    // Only a pass into the full-size target counts as final. Previews keep the
-                    // background loop refining.
-                    if (renderTarget == renderTextureRaycast)
-                        isFinalRendered = true;
                 }
 
-                isRendering = false;
+                Interlocked.Exchange(ref isRendering, 0);
             }
         }
 
