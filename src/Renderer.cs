@@ -407,7 +407,6 @@ namespace Volumerenderer
                     device.BeginScene();
                     effect.Technique = "Raycast";
 
-                    effect.SetValue("xViewProjection", matView * matProjection);
                     // The light turns independently of the model, driven by the right mouse
                     // button.
                     effect.SetValue("lightRotation", Matrix.RotationX(-alphaLight) * Matrix.RotationY(-betaLight));
@@ -419,6 +418,7 @@ namespace Volumerenderer
                     // -5 to 5, so the quad fills the target.
                     this.matProjection = Matrix.OrthoLH(10f, 10f, 1.0f, 100f);
                     device.Transform.Projection = this.matProjection;
+                    effect.SetValue("xViewProjection", matView * matProjection);
                     device.Transform.World = Matrix.RotationX(0f) * Matrix.RotationY(0f);
 
                     int numPasses = effect.Begin(FX.None);

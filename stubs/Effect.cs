@@ -25,6 +25,8 @@ namespace Microsoft.DirectX.Direct3D
 
 		private readonly Dictionary<string, int> passCounts = new Dictionary<string, int>();
 		private readonly Dictionary<string, object> values = new Dictionary<string, object>();
+		// Per technique, the values that its pass last drew with, as they stood at BeginPass.
+		private readonly Dictionary<string, Dictionary<string, object>> passValues = new Dictionary<string, Dictionary<string, object>>();
 		private string technique;
 		#endregion
 
@@ -91,8 +93,15 @@ namespace Microsoft.DirectX.Direct3D
 			lock (values) return passCounts[technique];
 		}
 
+		/// <summary>
+		/// Starts a pass of the current technique with the values set so far.
+		/// </summary>
+		public void BeginPass(int pass)
+		{
+			lock (values) passValues[technique] = new Dictionary<string, object>(values);
+		}
+
 		#region Drawing (taken, draws nothing)
-		public void BeginPass(int pass) { }
 		public void EndPass() { }
 		public void End() { }
 		#endregion

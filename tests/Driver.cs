@@ -174,6 +174,16 @@ static class Driver
 	}
 
 	/// <summary>
+	/// The value of the effect's parameter that the technique's pass last drew with.
+	/// </summary>
+	public static object Shader(Volumes form, string technique, string parameter)
+	{
+		Dictionary<string, Dictionary<string, object>> passValues = Field<Dictionary<string, Dictionary<string, object>>>(Effect(form), "passValues");
+		lock (Field<Dictionary<string, object>>(Effect(form), "values"))
+			return passValues[technique][parameter];
+	}
+
+	/// <summary>
 	/// The ARGB pixels of the transfer texture that the renderer holds, 4096 of them.
 	/// </summary>
 	public static Color[] TransferPixels(Volumes form)

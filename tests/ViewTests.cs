@@ -40,6 +40,11 @@ public class ViewTests : WindowTests
 		Assert.True(renderer.Render3D && Field<GroupBox>(form, "groupBox3D").Visible && Field<CheckBox>(form, "checkBoxHQ").Enabled);
 		Assert.False(Field<GroupBox>(form, "groupBoxShowSlices").Visible || Field<TrackBar>(form, "trackBarSlices").Visible);
 		WaitFor(() => Effect(form).Technique == "Filter");
+		// The ray-casting quad, corners at ±5, fills the target: its corner lands on a corner of clip space.
+		Matrix quad = (Matrix)Shader(form, "Raycast", "xViewProjection");
+		float w = 5 * quad.M14 + 5 * quad.M24 + quad.M44;
+		Assert.Equal(1, Math.Abs(5 * quad.M11 + 5 * quad.M21 + quad.M41) / w, 3);
+		Assert.Equal(1, Math.Abs(5 * quad.M12 + 5 * quad.M22 + quad.M42) / w, 3);
 
 		Field<CheckBox>(form, "checkBoxHQ").Checked = true;
 		Assert.Equal(true, Shader(form, "highQuality"));
@@ -48,7 +53,7 @@ public class ViewTests : WindowTests
 
 		// An orthographic projection keeps w = 1; a perspective one makes it the depth.
 		Field<CheckBox>(form, "checkBoxPerspektive").Checked = false;
-		WaitFor(() => ((Matrix)Shader(form, "xViewProjection")).M44 == 1);
+		WaitFor(() => ((Matrix)Shader(form, "GenerateDepthmap", "xViewProjection")).M44 == 1);
 
 		Field<CheckBox>(form, "checkBoxFilterOutput").Checked = false;
 		Assert.Equal(TextureFilter.Point, Field<Device>(renderer, "device").SamplerState[0].MinFilter);
