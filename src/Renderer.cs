@@ -546,8 +546,9 @@ namespace Volumerenderer
 
         private void this_MouseWheel(Object sender, MouseEventArgs e)
         {
-            //change camera-zoom
-            zoom -= e.Delta / 500f;
+            //change camera-zoom; the orthographic view is zoom high, so it stays above 0
+            if (zoom - e.Delta / 500f > 0f)
+                zoom -= e.Delta / 500f;
 
             //update image
             PreRender(true);

@@ -109,5 +109,10 @@ public class ViewTests : WindowTests
 		float zoom = Renderer(form).Zoom;
 		Mouse(panel, "OnMouseWheel", MouseButtons.None, 100, 100, 120);
 		Assert.Equal(zoom - 120 / 500f, Renderer(form).Zoom);
+
+		// Far in, the zoom stops above 0, where the orthographic view would shrink to nothing and turn over.
+		for (int notch = 0; notch < 40; notch++)
+			Mouse(panel, "OnMouseWheel", MouseButtons.None, 100, 100, 120);
+		Assert.True(Renderer(form).Zoom > 0);
 	}
 }
