@@ -1103,9 +1103,12 @@ namespace Volumerenderer
 			}
 			catch (Exception error)
 			{                
-                // This runs on the worker thread, not the UI thread.
-                statusBar.Text = "Error opening the selected file.";
-				ShowErrorMsg(error.Message);
+				// This runs on the worker thread, so the status and the message are shown on the UI thread.
+				Invoke(new Action(() =>
+				{
+					statusBar.Text = "Error opening the selected file.";
+					ShowErrorMsg(error.Message);
+				}));
 				// Setting e.Cancel makes the completed handler restore the GUI as for a user
 				// cancel.
 				e.Cancel = true;

@@ -104,9 +104,11 @@ public class VolumesTests : WindowTests
 		string path = Path.GetTempFileName();
 		File.WriteAllBytes(path, content.SelectMany(BitConverter.GetBytes).ToArray());
 
-		string message = ClosingMessageBox("Error", () => Open(form, path));
+		Thread shownOn = null;
+		Form box = Answering("Error", dialog => { shownOn = Thread.CurrentThread; dialog.Close(); }, () => Open(form, path));
 
-		Assert.NotEmpty(message);
+		Assert.NotEmpty(Field<string>(box, "msgbox_text"));
+		Assert.Same(Thread.CurrentThread, shownOn);
 		Assert.Equal("Please open a volume.", Field<ToolStripStatusLabel>(form, "statusBar").Text);
 		Assert.False(Field<Button>(form, "buttonCancelLoading").Visible);
 		Assert.True(Field<TrackBar>(form, "trackBarSlices").Visible && Field<Transfer>(form, "transfer").Enabled);
