@@ -1038,9 +1038,10 @@ namespace Volumerenderer
 		/// <returns>Created volume data.</returns>
 		private Volumedata LoadFile(string filename, BackgroundWorker worker, DoWorkEventArgs e)
 		{
+			FileStream filestream = null;
 			try
 			{
-				FileStream filestream = File.OpenRead(filename);
+				filestream = File.OpenRead(filename);
 				BinaryReader binreader = new BinaryReader(filestream);
 
 				Volumedata volume;
@@ -1113,6 +1114,12 @@ namespace Volumerenderer
 				// cancel.
 				e.Cancel = true;
 				return null;
+			}
+			finally
+			{
+				// The file is closed whether the load succeeded, failed or was cancelled.
+				if (filestream != null)
+					filestream.Close();
 			}
 		}
 
