@@ -309,9 +309,12 @@ class Transfer:Panel
 		g.Dispose();
 
 		// device must already be set through the Device property.
-		// Any earlier transferTexture is overwritten here without being disposed.
+		//die vorige Textur freigeben, bevor die neue sie ersetzt
+		if (this.transferTexture != null)
+			this.transferTexture.Dispose();
 		this.transferTexture = new Texture(this.device, textureBitmap, Usage.None, Pool.Managed);
-		
+		//die Textur hat die Pixel übernommen
+		textureBitmap.Dispose();
 	}
 
 
@@ -379,6 +382,7 @@ class Transfer:Panel
 
 			//x-te Balken malen
 			g.FillRectangle(linearGradientBrush, fromXtoXminus);
+			linearGradientBrush.Dispose();
 
 			g.SetClip(g1);
 			
@@ -468,7 +472,8 @@ class Transfer:Panel
 		currentContext = BufferedGraphicsManager.Current;
 		// Everything is drawn into an off-screen buffer and copied to the panel once at the end,
 		// which avoids flicker. OnPaintBackground is left empty for the same reason.
-		myBuffer = currentContext.Allocate(CreateGraphics(), DisplayRectangle);
+		Graphics panelGraphics = CreateGraphics();
+		myBuffer = currentContext.Allocate(panelGraphics, DisplayRectangle);
 
 		//Graphics-Objekt: Repräsentant aller Zeichenvorgänge
 		Graphics z = myBuffer.Graphics;
@@ -511,10 +516,12 @@ class Transfer:Panel
 		myBuffer.Render();
 
 		//noch ein Flush an den GraphicsContext dieses Controls
-		myBuffer.Render(CreateGraphics());
+		using (Graphics flushGraphics = CreateGraphics())
+			myBuffer.Render(flushGraphics);
 
-		//Buffer freigeben
+		//Buffer und Graphics-Objekte freigeben
 		myBuffer.Dispose();
+		panelGraphics.Dispose();
 	}
 
 
