@@ -516,10 +516,9 @@ class Transfer:Panel
 		myBuffer.Render();
 
 		//noch ein Flush an den GraphicsContext dieses Controls
-		using (Graphics flushGraphics = CreateGraphics())
-			myBuffer.Render(flushGraphics);
+		myBuffer.Render(panelGraphics);
 
-		//Buffer und Graphics-Objekte freigeben
+		//Buffer und Graphics-Objekt freigeben
 		myBuffer.Dispose();
 		panelGraphics.Dispose();
 	}
