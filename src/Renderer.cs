@@ -746,7 +746,9 @@ namespace Volumerenderer
             effect.SetValue("sizeY", (int)sizeY);
             effect.SetValue("sizeZ", (int)sizeZ);
 
-            //create new box
+            //create new box; the previous volume's box is released first
+            if (box != null)
+                box.Dispose();
             box = Mesh.Box(device,(float)(sizeX+(sizeX*0.5f))/25,(float)(sizeY+(sizeY*0.5f))/25,(float)(sizeZ+(sizeZ*0.5f))/25);
             // The reset re-runs OnResetDevice so the render targets are rebuilt before the new box
             // is drawn.

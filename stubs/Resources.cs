@@ -107,7 +107,7 @@ namespace Microsoft.DirectX.Direct3D
 	/// <summary>
 	/// A mesh; Box makes the box, which the stand-in does not draw.
 	/// </summary>
-	public class Mesh
+	public class Mesh : IDisposable
 	{
 		public static Mesh Box(Device device, float width, float height, float depth)
 		{
@@ -115,6 +115,7 @@ namespace Microsoft.DirectX.Direct3D
 		}
 
 		public void DrawSubset(int attributeId) { }
+		public void Dispose() { }
 	}
 
 	public class Sprite : IDisposable
