@@ -1023,7 +1023,7 @@ namespace Volumerenderer
 			{
 				// When minimized, the anchor is cleared. This keeps the anchored panel from being
 				// shrunk to the minimized client size and losing its layout on restore.
-				panelRenderer.Anchor = (WindowState == FormWindowState.Minimized) ? 0 : AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right | AnchorStyles.Top;
+				panelRenderer.Anchor = (WindowState == FormWindowState.Minimized) ? 0 : ALL_ANCHOR;
 				formWindowState = WindowState;
 			}
 			base.OnResize(e);
@@ -1520,8 +1520,7 @@ namespace Volumerenderer
 				transfer.Refresh();
 			}
 			else
-				transfer.SelectedGradientBorderIndex = selectedGradientBorderIndex =
-				selectedGradientBorderIndex = -1;
+				transfer.SelectedGradientBorderIndex = selectedGradientBorderIndex = -1;
 
 			// create new area
 			if (!mouseOverGradientBorder && e.Button == MouseButtons.Left)
@@ -1614,7 +1613,7 @@ namespace Volumerenderer
 		
 		private void trackBarGradientOffset_Scroll(object sender, EventArgs e)
 		{
-			renderer.GradientOffset = (float)trackBarGradientOffset.Value;
+			renderer.GradientOffset = trackBarGradientOffset.Value;
 			toolTipInstant.SetToolTip(trackBarGradientOffset, "" + renderer.GradientOffset);
 		}
 		#endregion
