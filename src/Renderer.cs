@@ -150,9 +150,9 @@ namespace Volumerenderer
                 presentParams.Windowed = true;
                 presentParams.SwapEffect = SwapEffect.Discard;
                 presentParams.EnableAutoDepthStencil = true;
-                presentParams.AutoDepthStencilFormat = global::Microsoft.DirectX.Direct3D.DepthFormat.D16;
+                presentParams.AutoDepthStencilFormat = DepthFormat.D16;
 
-                Caps caps = Manager.GetDeviceCaps(Manager.Adapters.Default.Adapter, global::Microsoft.DirectX.Direct3D.DeviceType.Hardware);
+                Caps caps = Manager.GetDeviceCaps(Manager.Adapters.Default.Adapter, DeviceType.Hardware);
 
                 //check, if graphics card is capable enough
                 if ((caps.VertexShaderVersion >= new Version(3, 0)) && (caps.PixelShaderVersion >= new Version(3, 0)))
@@ -271,7 +271,7 @@ namespace Volumerenderer
 
         private void SetupMatrices()
         {
-            float ratio = (float)d3dPanel.Width / (float)d3dPanel.Height;
+            float ratio = (float)d3dPanel.Width / d3dPanel.Height;
 
             if (!render3D)
             {
@@ -749,7 +749,7 @@ namespace Volumerenderer
             //create new box; the previous volume's box is released first
             if (box != null)
                 box.Dispose();
-            box = Mesh.Box(device,(float)(sizeX+(sizeX*0.5f))/25,(float)(sizeY+(sizeY*0.5f))/25,(float)(sizeZ+(sizeZ*0.5f))/25);
+            box = Mesh.Box(device,(sizeX+(sizeX*0.5f))/25,(sizeY+(sizeY*0.5f))/25,(sizeZ+(sizeZ*0.5f))/25);
             // The reset re-runs OnResetDevice so the render targets are rebuilt before the new box
             // is drawn.
             device.Reset(new PresentParameters[] { this.presentParams });
