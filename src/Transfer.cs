@@ -33,7 +33,7 @@ class Transfer:Panel
 	//Breite der Textur
 	private float transferTextureWidth = 4096;
 	//enthält Punkte des Histogramms
-	private PointF[] p = new PointF[413];
+	private PointF[] histogrammPoints = new PointF[413];
 	//Dictionary für Gradienten
 	private SortedList gradientColors = new SortedList();
 	//Hier werden orthogonal zur Wertskala Linien eingezeichnet.
@@ -146,7 +146,7 @@ class Transfer:Panel
 		// The position is turned into a key from 0 to 1 over the panel width, for example 200 /
 		// 400 = 0.5. If that key already exists, nothing moves, because SortedList keys must be
 		// unique.
-		double newDensity = (double)mousePos / (double)this.width;
+		double newDensity = (double)mousePos / this.width;
 		if (!gradientColors.Contains(newDensity))
 		{
 			Color oldColor = (Color)gradientColors.GetByIndex(index);
@@ -375,7 +375,7 @@ class Transfer:Panel
 				, 0.0f);
 
 			//aktuellen Clipbereich merken und auf den Balken beschränken
-			RectangleF g1 = g.ClipBounds;
+			RectangleF previousClip = g.ClipBounds;
 			// The bar is clipped and then the old clip is restored, so that the fill cannot spill
 			// into the next bar.
 			g.SetClip(fromXtoX);
@@ -384,7 +384,7 @@ class Transfer:Panel
 			g.FillRectangle(linearGradientBrush, fromXtoXminus);
 			linearGradientBrush.Dispose();
 
-			g.SetClip(g1);
+			g.SetClip(previousClip);
 			
 			x1 = x2;
 		}
@@ -400,39 +400,39 @@ class Transfer:Panel
 	private void DrawHistogramm(Graphics g)
 	{
     
-        this.p[0].X = 0;
+        this.histogrammPoints[0].X = 0;
         // Heights are normalised so that a count equal to modalDensity reaches y = 0 and an empty
         // bin stays at y = 100. A modalDensity of 0 gives infinity or NaN for the height. The
         // histogram must hold at least 410 entries.
-        this.p[0].Y = 100 - (float)(this.histogramm[0]) / ((float)this.modalDensity) * 100;
+        this.histogrammPoints[0].Y = 100 - (float)this.histogramm[0] / this.modalDensity * 100;
 
         //x-Achse auf die Texturbreite strecken, Höhe mit modalDensity normalisieren
         for (int j = 1; j < 410; j++)
         {
         	// The 410 bins are stretched across the texture width, for example bin 205 lands at
         	// 2048. OnPaint later scales this down to the panel width.
-        	p[j].X = (float)j / 410.0F * this.transferTextureWidth;
-            p[j].Y = 100 - (float)(this.histogramm[j]) / ((float)this.modalDensity) * 100;
+        	histogrammPoints[j].X = j / 410.0F * this.transferTextureWidth;
+            histogrammPoints[j].Y = 100 - (float)this.histogramm[j] / this.modalDensity * 100;
         }
 
 		// Gesamtpolygon aufbauen, welche Kurve ausfüllen soll
-		p[410].X = transferTextureWidth;
+		histogrammPoints[410].X = transferTextureWidth;
 		// Points 410 to 412 close the curve along the top edge, at y = -1, so the fill covers the
 		// area above the histogram line.
-		p[410].Y = p[409].Y;
+		histogrammPoints[410].Y = histogrammPoints[409].Y;
 
-		p[411].X = transferTextureWidth;
-		p[411].Y = -1;
+		histogrammPoints[411].X = transferTextureWidth;
+		histogrammPoints[411].Y = -1;
 
-		p[412].X = 0;
-		p[412].Y = -1 ;
+		histogrammPoints[412].X = 0;
+		histogrammPoints[412].Y = -1 ;
 
 		//Fläche der Histogrammdarstellung füllen
-		g.FillClosedCurve(this.histogrammBackgroundBrush, p, FillMode.Winding, 0.5F);
+		g.FillClosedCurve(this.histogrammBackgroundBrush, histogrammPoints, FillMode.Winding, 0.5F);
 		//weiche Paintmethode
 		g.SmoothingMode = SmoothingMode.HighQuality;
 		//weiße Linie
-		g.DrawClosedCurve(this.histogrammLinePen, p, 0.5F, FillMode.Winding);
+		g.DrawClosedCurve(this.histogrammLinePen, histogrammPoints, 0.5F, FillMode.Winding);
 		//Paintmethode zurück
 		g.SmoothingMode = SmoothingMode.None;
 	}
@@ -449,7 +449,7 @@ class Transfer:Panel
 			g.DrawLine(this.backgroundRasterPen, x, 0, x, 128);
 		//horizontal
 		for (int y = 9; y < 128; y += 10)
-			g.DrawLine(this.backgroundRasterPen, 0f, (float)y, this.width, (float)y);
+			g.DrawLine(this.backgroundRasterPen, 0f, y, this.width, y);
 	}
 
 
@@ -457,8 +457,8 @@ class Transfer:Panel
 	/// Paint Event für das 2D-Panel
 	/// In dieser Methode werden die eigentlichen Zeichenvorgänge aufgerufen.
 	/// </summary>
-	/// <param name="mea">***</param>
-	protected override void OnPaint(PaintEventArgs mea)
+	/// <param name="e">***</param>
+	protected override void OnPaint(PaintEventArgs e)
 	{
 		// width is refreshed on every paint. Positions computed by the other methods use the width
 		// from the last paint.
@@ -476,22 +476,22 @@ class Transfer:Panel
 		myBuffer = currentContext.Allocate(panelGraphics, DisplayRectangle);
 
 		//Graphics-Objekt: Repräsentant aller Zeichenvorgänge
-		Graphics z = myBuffer.Graphics;
+		Graphics bufferGraphics = myBuffer.Graphics;
 		//Puffer mit der Hintergrundfarbe füllen, unter Mono ist er sonst durchsichtig
-		z.Clear(this.BackColor);
+		bufferGraphics.Clear(this.BackColor);
 
-		this.DrawBackground(z);
+		this.DrawBackground(bufferGraphics);
 
 		// wird erst gezeichnet wenn Histogramm vorhanden
 		if (this.isHistogrammSet)
 		{
 			//Darstellungsanpassung von Gradient und Histogramm auf die TransferTexturbreite
-			z.ScaleTransform(this.width / this.transferTextureWidth, 1.0f);
-			this.DrawGradients(z);
-			this.DrawHistogramm(z);
-			z.ResetTransform();
+			bufferGraphics.ScaleTransform(this.width / this.transferTextureWidth, 1.0f);
+			this.DrawGradients(bufferGraphics);
+			this.DrawHistogramm(bufferGraphics);
+			bufferGraphics.ResetTransform();
 
-			this.DrawGradientBorders(z);
+			this.DrawGradientBorders(bufferGraphics);
 		}
 
 		//Fläche an der Stelle einfärben
@@ -499,17 +499,17 @@ class Transfer:Panel
 		{
 			// The marked area is drawn as a 28-pixel-high strip starting at y = 100.
 			// SetMarkingArea orders start and end, so the width is never negative.
-			z.FillRectangle(this.gradientBrush, areaStart, 100, areaEnd - areaStart, 28);
+			bufferGraphics.FillRectangle(this.gradientBrush, areaStart, 100, areaEnd - areaStart, 28);
 		}
 
 		//Orthogonale Markierungslinien an den Fensterkanten zeichnen
 		if (markingLineStart != -1)
 		{
-			z.DrawLine(linePen, markingLineStart, 0, markingLineStart, 128);
+			bufferGraphics.DrawLine(linePen, markingLineStart, 0, markingLineStart, 128);
 		}
 		if (markingLineEnd != -1)
 		{
-			z.DrawLine(linePen, markingLineEnd, 0, markingLineEnd, 128);
+			bufferGraphics.DrawLine(linePen, markingLineEnd, 0, markingLineEnd, 128);
 		}
 
 		//FlushMODE - alle Zeichenbefehle an den Puffer senden
